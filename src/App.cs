@@ -203,9 +203,9 @@ namespace Shell.NET.Paste
 						else
 							gotAnything = true;
 
-						// A separator is inserted only once the row already has text. With -a,
-						// fields are joined directly.
-						if(!m_optAppend && !s.Equals(""))
+						// A separator goes before every field but the row's first, empty ones
+						// too. With -a, fields are joined directly.
+						if(!m_optAppend && (j > 0 || k > 0))
 							s += m_optFieldSeparator;
 						s += tmp;
 					}
