@@ -158,14 +158,22 @@ namespace Shell.NET.Paste
 
 		protected override int Main()
 		{
-			// Every file is opened before anything is written.
+			// Every file is opened before anything is written. The readers opened so far are
+			// closed even when a later one fails to open or the paste throws.
 			StreamReader[]	readers = new StreamReader[m_opttail.Length];
-			for(int i = 0 ; i < readers.Length ; i++)
-				readers[i] = FileLib.OpenTextFileForRead(m_opttail[i]);
+			try
+			{
+				for(int i = 0 ; i < readers.Length ; i++)
+					readers[i] = FileLib.OpenTextFileForRead(m_opttail[i]);
 
-			Paste(readers);
-			foreach(StreamReader reader in readers)
-				reader.Close();
+				Paste(readers);
+			}
+			finally
+			{
+				foreach(StreamReader reader in readers)
+					if(reader != null)
+						reader.Close();
+			}
 
 			return 0;
 		}
