@@ -19,7 +19,7 @@ namespace Shell.NET.Paste
 
 		private bool m_optAppend;
 		private char m_optFieldSeparator = '\t';
-		private bool m_optOverwrite = true;
+		private bool m_optAppendOutput = true;
 		private int m_optLines;
 		private string m_sOutput = string.Empty;
 		private Encoding m_dstEncoding = Encoding.UTF8;
@@ -123,7 +123,7 @@ namespace Shell.NET.Paste
 				return false;
 		
 			m_optAppend = IsOptionSet('a');
-			m_optOverwrite = !IsOptionSet('w');
+			m_optAppendOutput = !IsOptionSet('w');
 			m_optFieldSeparator = AsciiUtil.ParseCharFromString(
 				GetOption('d'),
 				'\t');
@@ -186,7 +186,7 @@ namespace Shell.NET.Paste
 			else
 			{
 				using(StreamWriter writer = new StreamWriter(
-						  m_sOutput, m_optOverwrite, m_dstEncoding))
+						  m_sOutput, m_optAppendOutput, m_dstEncoding))
 				{
 					Paste(readers, writer);
 				}
