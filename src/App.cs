@@ -90,12 +90,10 @@ namespace Shell.NET.Paste
 		{
 			get
 			{
-				string[]	s;
-				s = new string[1]
+				return new string[]
   				{
 					"usage: Paste [options] filepattern+" 
 				};
-				return s;
 			}
 		}
 
@@ -103,8 +101,7 @@ namespace Shell.NET.Paste
 		{
 			get
 			{
-				string[]	s;
-				s = new string[6]
+				return new string[]
 				{
 					"Notes:",
 					"------",
@@ -113,7 +110,6 @@ namespace Shell.NET.Paste
 					" * The output encoding type can be any of the .NET supported encoding,",
 					"   including default, ascii, utf-7, utf-8, and utf-16."
 				};
-				return s;
 			}
 		}
 
