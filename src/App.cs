@@ -201,9 +201,9 @@ namespace Shell.NET.Paste
 				{
 					for(int k = 0 ; k < m_optLines ; k++)
 					{
-						String	tmp = readers[j].ReadLine();
-						if(tmp == null)
-							tmp = "";
+						string	line = readers[j].ReadLine();
+						if(line == null)
+							line = "";
 						else
 							gotAnything = true;
 
@@ -211,7 +211,7 @@ namespace Shell.NET.Paste
 						// too. With -a, fields are joined directly.
 						if(!m_optAppend && (j > 0 || k > 0))
 							s += m_optFieldSeparator;
-						s += tmp;
+						s += line;
 					}
 				}
 		
